@@ -93,4 +93,17 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
 
     }
+
+    /// <summary>
+    /// Port argument of RH_OpenDevice.
+    /// </summary>
+    class USB_HUB_PORT
+    {
+        public const int        PORT_2                      = 2;
+    }
+
+    class I2C_SPEED
+    {
+        public const byte       NORMAL_SPEED                = RTK_USB_Hub_SDK.I2C_SPEED_100K;
+    }
 }
