@@ -90,8 +90,7 @@ namespace Monitor_USB_Upgrade_Tool
             Label_Status.Content = "";
             Label_percentage.Content = "0 %";
             ProgressBar_Updatde_Status.Value = 0;
-            Button_Update.IsEnabled = true;
-            Button_Update.Opacity = UI_OPACITY_ENABLE;
+            Button_Update.Opacity = Button_Update.IsEnabled ? UI_OPACITY_ENABLE : UI_OPACITY_DISABLE;
 
         }
 
@@ -208,15 +207,6 @@ namespace Monitor_USB_Upgrade_Tool
             }
             else
             {
-                if (App.IsSilentMode)
-                {
-                    Console.WriteLine("Please help to check the USB connection, and try again.");
-
-                    // Shutdown is marshalled to the UI thread because this path may run on a pool
-                    // thread.
-                    Application.Current.Dispatcher.Invoke(Application.Current.Shutdown);
-                }
-
                 if (this.Dispatcher.CheckAccess())
                 {
                     Grid_No_Device.Visibility = Visibility.Visible;
@@ -237,6 +227,15 @@ namespace Monitor_USB_Upgrade_Tool
                         Button_Browse.IsEnabled = false;
                         Grid_Init.Visibility = Visibility.Hidden;
                     });
+                }
+
+                if (App.IsSilentMode)
+                {
+                    Console.WriteLine("Please help to check the USB connection, and try again.");
+
+                    // Shutdown is marshalled to the UI thread because this path may run on a pool
+                    // thread.
+                    Application.Current.Dispatcher.Invoke(Application.Current.Shutdown);
                 }
             }
         }
@@ -320,6 +319,7 @@ namespace Monitor_USB_Upgrade_Tool
             {
 
                 Console.WriteLine("Please select correct FW file");
+                Application.Current.Dispatcher.Invoke(Application.Current.Shutdown);
 
             }
 
@@ -445,12 +445,11 @@ namespace Monitor_USB_Upgrade_Tool
                 // Row 0 of each bank is written through its own first-256-byte call, so the row
                 // loop below starts at Address 1.
                 RTK_I2C_Command.WriteOneBankData_to_Flash_1st256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), WriteData);
-                RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, bank, 0, 0xff);
+                RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, (byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0xff);
                 current_progress++;
-                // Address is a byte, so an end address of 255 would make Address++ wrap to 0 and
-                // the loop would never finish; the end address therefore has to stay below 255 for
-                // the loop to stop.
-                for (byte Address = 1; Address <= BANK_A15A8_END_ADDRESS[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1)]; Address++)
+                // Address is an int, so an end address of 255 ends the loop instead of wrapping;
+                // it is cast to a byte where it is passed on.
+                for (int Address = 1; Address <= BANK_A15A8_END_ADDRESS[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1)]; Address++)
                 {
                     Array.Clear(WriteData, 0, WriteData.Length);
                     for (int i = 0; i < 256; i++)
@@ -458,7 +457,7 @@ namespace Monitor_USB_Upgrade_Tool
                         WriteData[i] = FW_Data_Block[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), Address, i];
                     }
 
-                    RTK_I2C_Command.WriteOneBankData_to_Flash_After2nd256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), Address, WriteData);
+                    RTK_I2C_Command.WriteOneBankData_to_Flash_After2nd256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), (byte)Address, WriteData);
                     current_progress++;
 
                     // This is a blocking Invoke once per written row, so the worker waits for the
