@@ -26,6 +26,7 @@ namespace Monitor_USB_Upgrade_Tool
         private const double UI_OPACITY_DISABLE = 0.3;
         private const int MAX_ERROR_COUNT = 5;
         private const string CURRENT_SUPPORTED_MODEL = "Alririo XV282K KV";
+        private const string WRITE_FW_FAILED = "Write FW to monitor failed, please help to check the USB connection, and try again.";
 
         Alririo_ReadEDID read_EDID_class = new Alririo_ReadEDID();
         ObservableCollection<Alririo_Monitor_Info> Alririo_Monitor_Connected_List = new ObservableCollection<Alririo_Monitor_Info>();
@@ -40,9 +41,8 @@ namespace Monitor_USB_Upgrade_Tool
         byte[] WriteData = new byte[256];
 
         /// <summary>
-        /// Sized from MAX_BANK_COUNT once, when the window is built; ReadAllBytes later changes
-        /// that count for each file but this array and the two end-address arrays are never
-        /// resized, so a file with more banks than the count at construction overruns them.
+        /// Sized from MAX_BANK_COUNT when the window is built; ReadAllBytes changes that count for
+        /// each file and sizes this array and the two end-address arrays to it again.
         /// </summary>
         byte[,,] FW_Data_Block = new byte[RTK_I2C_Command.MAX_BANK_COUNT, 256, 256];
 
@@ -304,10 +304,9 @@ namespace Monitor_USB_Upgrade_Tool
 
         private void OpenLoadFilebyCommandLine()
         {
-            // Only checks that the path is over 4 characters and contains ".bin" somewhere; it
-            // does not check that the name ends with it, and the file itself is opened later
-            // without a check that it exists.
-            if (App.FW_Path.Length > 4 && App.FW_Path.Contains(".bin"))
+            // Only checks that the path is over 4 characters, contains ".bin" somewhere and names
+            // an existing file; it does not check that the name ends with it.
+            if (App.FW_Path.Length > 4 && App.FW_Path.Contains(".bin") && File.Exists(App.FW_Path))
             {
                 Console.WriteLine("Write FW to monitor, please wait...");
                 ReadAllBytes(App.FW_Path);
@@ -336,6 +335,9 @@ namespace Monitor_USB_Upgrade_Tool
                 // gives 3 banks and its last 3392 bytes are never written. The cast to int also
                 // limits files to under 2 GB.
                 RTK_I2C_Command.MAX_BANK_COUNT = (int)fs.Length / 65536;
+                FW_Data_Block = new byte[RTK_I2C_Command.MAX_BANK_COUNT, 256, 256];
+                BANK_A15A8_END_ADDRESS = new byte[RTK_I2C_Command.MAX_BANK_COUNT];
+                BANK_A7A0_END_ADDRESS = new byte[RTK_I2C_Command.MAX_BANK_COUNT];
 
             }
         }
@@ -401,7 +403,7 @@ namespace Monitor_USB_Upgrade_Tool
         private void WriteFWtoMonitor()
         {
             DateTime StartTime = System.DateTime.Now;
-            byte bank = 0;
+            int bank = 0;
             int total_progress = 100;
             int current_progress = 0;
 
@@ -444,7 +446,8 @@ namespace Monitor_USB_Upgrade_Tool
                 }
                 // Row 0 of each bank is written through its own first-256-byte call, so the row
                 // loop below starts at Address 1.
-                RTK_I2C_Command.WriteOneBankData_to_Flash_1st256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), WriteData);
+                if (RTK_I2C_Command.WriteOneBankData_to_Flash_1st256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), WriteData) == false)
+                    throw new IOException(WRITE_FW_FAILED);
                 RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, (byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0xff);
                 current_progress++;
                 // Address is an int, so an end address of 255 ends the loop instead of wrapping;
@@ -457,7 +460,8 @@ namespace Monitor_USB_Upgrade_Tool
                         WriteData[i] = FW_Data_Block[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), Address, i];
                     }
 
-                    RTK_I2C_Command.WriteOneBankData_to_Flash_After2nd256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), (byte)Address, WriteData);
+                    if (RTK_I2C_Command.WriteOneBankData_to_Flash_After2nd256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), (byte)Address, WriteData) == false)
+                        throw new IOException(WRITE_FW_FAILED);
                     current_progress++;
 
                     // This is a blocking Invoke once per written row, so the worker waits for the
@@ -528,10 +532,9 @@ namespace Monitor_USB_Upgrade_Tool
 
         private void background_WriteFW_WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Success UI is shown only if the run was not cancelled and the last hub open worked.
-            // An exception in the worker is not cancellation, so it still reaches this branch as a
-            // success.
-            if ((e.Cancelled != true) && RTK_USB_HUB_Status)
+            // Success UI is shown only if the run was not cancelled, threw nothing, and the last
+            // hub open worked.
+            if ((e.Cancelled != true) && (e.Error == null) && RTK_USB_HUB_Status)
             {
                 Button_Update.IsEnabled = true;
                 Button_Update.Opacity = UI_OPACITY_ENABLE;
@@ -545,6 +548,21 @@ namespace Monitor_USB_Upgrade_Tool
 
                 TextBlock_Warning_Message.Visibility = Visibility.Hidden;
                 Console.WriteLine("Finish");
+            }
+            else if (e.Error != null)
+            {
+                // In silent mode this handler runs on a pool thread, so the controls are set
+                // through the Dispatcher.
+                Console.WriteLine(e.Error.Message);
+                Dispatcher.Invoke(() =>
+                {
+                    Button_Update.IsEnabled = true;
+                    Button_Update.Opacity = UI_OPACITY_ENABLE;
+                    Button_Browse.IsEnabled = true;
+                    Button_Browse.Opacity = UI_OPACITY_ENABLE;
+                    Label_Status.Content = e.Error.Message;
+                    TextBlock_Warning_Message.Visibility = Visibility.Hidden;
+                });
             }
 
             // In silent mode the app exits after every run, whatever its outcome.

@@ -487,7 +487,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         
         /// <summary>
         /// Writes the first 256-byte page of a bank at address BankAddress:00:00. FW_Data_256Bytes
-        /// must hold at least FW_DATA_SIZE bytes. The result of the bulk write is not checked.
+        /// must hold at least FW_DATA_SIZE bytes. Returns false when the bulk write fails.
         /// </summary>
         public static bool WriteOneBankData_to_Flash_1st256Byte(byte BankAddress, byte[] FW_Data_256Bytes)
         {
@@ -510,7 +510,8 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
                 I2C_Read(0x6f, ref data);
             }
 
-            RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE);
+            if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
+                return false;
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
@@ -531,7 +532,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         /// <summary>
         /// Writes a later page of a bank. It relies on 0x6D, 0x71 and 0x66 already being set by
         /// WriteOneBankData_to_Flash_1st256Byte. SectorIndex is the middle address byte, so each
-        /// index covers 256 bytes.
+        /// index covers 256 bytes. Returns false when the bulk write fails.
         /// </summary>
         public static bool WriteOneBankData_to_Flash_After2nd256Byte(byte BankAddress, byte SectorIndex, 
             byte[] FW_Data_256Bytes)
@@ -550,7 +551,8 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
             }
 
-                RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE);
+                if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
+                    return false;
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
