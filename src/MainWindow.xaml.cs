@@ -58,7 +58,7 @@ namespace Monitor_USB_Upgrade_Tool
             this.Closing += OnClosing;
             this.Closed += MainWindow_Closed;
             Label_ModelName.Content = CURRENT_SUPPORTED_MODEL;
-            FireAndWai_OpenUSBHUB();
+            FireAndForget_OpenUSBHUB();
             Init_WriteFW_BackgroundWorker();
 
         }
@@ -111,7 +111,7 @@ namespace Monitor_USB_Upgrade_Tool
         {
             Grid_No_Device.Visibility = Visibility.Hidden;
             Grid_Init.Visibility = Visibility.Visible;
-            FireAndWai_OpenUSBHUB();
+            FireAndForget_OpenUSBHUB();
         }
 
         private void Button_No_Device_Confirm_Cancel_Click(object sender, RoutedEventArgs e)
@@ -154,7 +154,7 @@ namespace Monitor_USB_Upgrade_Tool
             }
         }
 
-        private void FireAndWai_OpenUSBHUB()
+        private void FireAndForget_OpenUSBHUB()
         {
 
             // The result is discarded on purpose; Task_OpenUSBHUB reports through
@@ -292,7 +292,7 @@ namespace Monitor_USB_Upgrade_Tool
             {
                 TextBlock_File_Path.Text = openFileDialog.FileName;
                 ReadAllBytes(openFileDialog.FileName);
-                Pharse_FW_File();
+                Parse_FW_File();
                 Button_Update.IsEnabled = true;
             }
             else
@@ -310,9 +310,9 @@ namespace Monitor_USB_Upgrade_Tool
             {
                 Console.WriteLine("Write FW to monitor, please wait...");
                 ReadAllBytes(App.FW_Path);
-                Pharse_FW_File();
+                Parse_FW_File();
                 Console.WriteLine("\r0%");
-                WirteFWbyCommandLine();
+                WriteFWbyCommandLine();
             }
             else
             {
@@ -342,7 +342,7 @@ namespace Monitor_USB_Upgrade_Tool
             }
         }
 
-        private void Pharse_FW_File()
+        private void Parse_FW_File()
         {
             int offset = 0;
             int temp = 0xff;
@@ -474,7 +474,7 @@ namespace Monitor_USB_Upgrade_Tool
                     });
                 }
                 // The bank's CRC check covers the range from row 0 column 0 up to its end row and
-                // column found by Pharse_FW_File. Nothing here reads the result of either
+                // column found by Parse_FW_File. Nothing here reads the result of either
                 // CRC_Check call.
                 RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, (byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), BANK_A15A8_END_ADDRESS[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1)], BANK_A7A0_END_ADDRESS[(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1)]);
 
@@ -499,7 +499,7 @@ namespace Monitor_USB_Upgrade_Tool
             Console.Write("\r100%");
         }
 
-        private void WirteFWbyCommandLine()
+        private void WriteFWbyCommandLine()
         {
             if (background_WriteFW.IsBusy != true)
             {

@@ -60,7 +60,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         /// Returns true only when the SDK reports I2C_SUCCESS. The byte is staged in the shared
         /// Command buffer, not in a fresh array.
         /// </summary>
-        public static bool I2C_Wirte(uint dwAddress, byte command)
+        public static bool I2C_Write(uint dwAddress, byte command)
         {
             Command[0] = command;
             if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(dwAddress, Command, (ushort)Command.Length) == RTK_USB_Hub_SDK.I2C_SUCCESS)
@@ -95,7 +95,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         {
 
             byte data = 0x00;
-            if (I2C_Wirte(0x6f, 0x80))
+            if (I2C_Write(0x6f, 0x80))
             {
                 System.Threading.Thread.Sleep(I2C_DELAY_TIME);
                 I2C_Read(0x6f, ref data);
@@ -121,7 +121,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             byte data = 0;
 
             // Enter 2 Bank Commad Enable
-            I2C_Wirte(0XF4, 0X9F);
+            I2C_Write(0XF4, 0X9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0XF5, ref data);
 
@@ -129,52 +129,52 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // 0xF4 selects an indirect register index and 0xF5 carries its value, so each 0xF4
             // write must come before its 0xF5 access.
-            I2C_Wirte(0XF4, 0X9F);
+            I2C_Write(0XF4, 0X9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF5, 0x00);
+            I2C_Write(0XF5, 0x00);
 
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF4, 0X00);
+            I2C_Write(0XF4, 0X00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0XF5, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF4, 0X0F);
+            I2C_Write(0XF4, 0X0F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0XF5, ref data);
 
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF4, 0X9F);
+            I2C_Write(0XF4, 0X9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF5, 0X3A);
+            I2C_Write(0XF5, 0X3A);
 
             /* ADC Anti-curruption Fuse Setting ++ */
             //M6-
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X1E, 0X02);
+            I2C_Write(0X1E, 0X02);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X1F, 0X30);
+            I2C_Write(0X1F, 0X30);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X20, 0X1C);
+            I2C_Write(0X20, 0X1C);
 
             //M4-
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X2C, 0X02);
+            I2C_Write(0X2C, 0X02);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X2D, 0X30);
+            I2C_Write(0X2D, 0X30);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X2E, 0X1C);
+            I2C_Write(0X2E, 0X1C);
 
             //M1-
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X62, 0X06);
+            I2C_Write(0X62, 0X06);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X63, 0X50);
+            I2C_Write(0X63, 0X50);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X6A, 0X03);
+            I2C_Write(0X6A, 0X03);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X6B, 0X0B);
+            I2C_Write(0X6B, 0X0B);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0X6C, 0X00);
+            I2C_Write(0X6C, 0X00);
 
             /* ADC Anti-curruption Fuse Setting --*/
 
@@ -183,19 +183,19 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
 
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XED, 0X84);
+            I2C_Write(0XED, 0X84);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XEE, 0X04);
+            I2C_Write(0XEE, 0X04);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XE9, 0x81);
+            I2C_Write(0XE9, 0x81);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF4, 0X9F);
+            I2C_Write(0XF4, 0X9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF5, 0x06);
+            I2C_Write(0XF5, 0x06);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF4, 0XA0);
+            I2C_Write(0XF4, 0XA0);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0XF5, 0X74);
+            I2C_Write(0XF5, 0X74);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0XF6, ref data);
 
@@ -214,11 +214,11 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             
             byte data = 0;
             
-            I2C_Wirte(0x60, 0x46);
+            I2C_Write(0x60, 0x46);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x61, 0x9F);
+            I2C_Write(0x61, 0x9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x60, 0x47);
+            I2C_Write(0x60, 0x47);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x60, ref data);
 
@@ -236,17 +236,17 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
             // Enter Flash ID
-            I2C_Wirte(0x60, 0x5A);
+            I2C_Write(0x60, 0x5A);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x61, 0xAB);
+            I2C_Write(0x61, 0xAB);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x64, 0x00);
+            I2C_Write(0x64, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, 0x00);
+            I2C_Write(0x65, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x66, 0x00);
+            I2C_Write(0x66, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x60, 0x5B);
+            I2C_Write(0x60, 0x5B);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x60, ref data);
             while ((data & 0x01) != 0)
@@ -269,14 +269,14 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         {
             byte data = 0x00;
             // Enter Page 2 command enable
-            I2C_Wirte(0xF4, 0x9F);
+            I2C_Write(0xF4, 0x9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0xF5, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // Enter Page 2
-            I2C_Wirte(0xF5, 0x00);
+            I2C_Write(0xF5, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0xF4, 0x00);
+            I2C_Write(0xF4, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0xF5, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
@@ -285,35 +285,35 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
             // Disable Flash Protection
 
-            I2C_Wirte(0xF4, 0x00);
+            I2C_Write(0xF4, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0xF5, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
 
-            I2C_Wirte(0xF4, 0x9F);
+            I2C_Write(0xF4, 0x9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0xF5, 0x06);
+            I2C_Write(0xF5, 0x06);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
            
 
-            I2C_Wirte(0xF4, 0x9F);
+            I2C_Write(0xF4, 0x9F);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0xF5, 0x10);
+            I2C_Write(0xF5, 0x10);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // Read protection address
-            I2C_Wirte(0xF4, 0x0A);
+            I2C_Write(0xF4, 0x0A);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0xF5, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // Set & Apply
-            I2C_Wirte(0xF4, 0x0A);
+            I2C_Write(0xF4, 0x0A);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0xF5, 0x01);
+            I2C_Write(0xF5, 0x01);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
-            I2C_Wirte(0xE3, 0xAF);
+            I2C_Write(0xE3, 0xAF);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
            
 
@@ -331,13 +331,13 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             byte data = 0;
 
             // Enable /WP Pin
-            I2C_Wirte(0x60, 0x68);
+            I2C_Write(0x60, 0x68);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x61, 0x01);
+            I2C_Write(0x61, 0x01);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x64, Control_SW_Protection);
+            I2C_Write(0x64, Control_SW_Protection);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x60, 0x69);
+            I2C_Write(0x60, 0x69);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x60, ref data);
             while ((data & 0x01) != 0)
@@ -359,17 +359,17 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         {
 
             byte data = 0;
-            I2C_Wirte(0x64, BankAddress);
+            I2C_Write(0x64, BankAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, 0x00);
+            I2C_Write(0x65, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x66, 0x00);
+            I2C_Write(0x66, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x60, 0xB8);
+            I2C_Write(0x60, 0xB8);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x61, 0xD8);
+            I2C_Write(0x61, 0xD8);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x60, 0xB9);
+            I2C_Write(0x60, 0xB9);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x60, ref data);
             while ((data & 0x01) != 0)
@@ -390,22 +390,22 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         {
 
             byte data = 0;
-            I2C_Wirte(0x64, BankAddress);
+            I2C_Write(0x64, BankAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, 0x00);
+            I2C_Write(0x65, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x66, 0x00);
+            I2C_Write(0x66, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x72, BankAddress);
+            I2C_Write(0x72, BankAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x73, END_BYTE);
+            I2C_Write(0x73, END_BYTE);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x74, END_BYTE);
+            I2C_Write(0x74, END_BYTE);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
             I2C_Read(0x6f, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x6f, 0x96);
+            I2C_Write(0x6f, 0x96);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
             while ((data & 0x01) != 0)
@@ -430,18 +430,18 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
             byte data = 0;
 
-            I2C_Wirte(0x64, A23A16_StartAddress);
+            I2C_Write(0x64, A23A16_StartAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, A15A8_StartAddress);
+            I2C_Write(0x65, A15A8_StartAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x66, A7A0_StartAddress);
+            I2C_Write(0x66, A7A0_StartAddress);
 
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x72, A23A16_EndAddress);
+            I2C_Write(0x72, A23A16_EndAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x73, A15A8_EndAddress);
+            I2C_Write(0x73, A15A8_EndAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x74, A7A0_EndAddress);
+            I2C_Write(0x74, A7A0_EndAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
             I2C_Read(0x6f, ref data);
@@ -449,7 +449,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             // Read-modify-write keeps the other bits of 0x6f. Masking with 0xFB clears bit 2 and
             // OR 0x04 sets it. For example, a read of 0x81 is written back as 0x85.
             byte Command_6f = (byte)((data & (byte)CRC_CHECK1) | CRC_CHECK2);
-            I2C_Wirte(0x6f, Command_6f);
+            I2C_Write(0x6f, Command_6f);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
             // The controller clears bit 2 when the check finishes. The wait has no timeout.
@@ -478,7 +478,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             // Sets only bit 1 of 0xEE and keeps the rest. For example, 0x04 becomes 0x06. The
             // controller may stop answering after this write.
             byte Command_EE = (byte)((data & (byte)0xFD) | 0x02);
-            I2C_Wirte(0xEE, Command_EE);
+            I2C_Write(0xEE, Command_EE);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
 
@@ -492,15 +492,15 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
         public static bool WriteOneBankData_to_Flash_1st256Byte(byte BankAddress, byte[] FW_Data_256Bytes)
         {
             byte data = 0;
-            I2C_Wirte(0x6D, 0x02);
+            I2C_Write(0x6D, 0x02);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x71, 0xFF);
+            I2C_Write(0x71, 0xFF);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x66, 0x00);
+            I2C_Write(0x66, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x64, BankAddress);
+            I2C_Write(0x64, BankAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, 0x00);
+            I2C_Write(0x65, 0x00);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
             // Waits until bit 4 of 0x6f is set before sending the page.
@@ -515,7 +515,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x6f, 0xB2);
+            I2C_Write(0x6f, 0xB2);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
             // After the 0xB2 command, bit 5 stays set while the page is programmed. The wait has
@@ -538,9 +538,9 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             byte[] FW_Data_256Bytes)
         {
             byte data = 0;
-            I2C_Wirte(0x64, BankAddress);
+            I2C_Write(0x64, BankAddress);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x65, SectorIndex);
+            I2C_Write(0x65, SectorIndex);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
             I2C_Read(0x6f, ref data);
@@ -556,7 +556,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
-            I2C_Wirte(0x6f, 0xB2);
+            I2C_Write(0x6f, 0xB2);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
             while ((data & 0x20) != 0)
