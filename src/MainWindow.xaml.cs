@@ -258,8 +258,8 @@ namespace Monitor_USB_Upgrade_Tool
                 // Opens the hub at PORT_2 and sets up I2C, then checks that the monitor answers
                 // with a one-byte I2C read. The whole attempt is tried MAX_ERROR_COUNT + 1 times,
                 // six in all, before giving up.
-                if (RTK_USB_Hub_SDK.RH_OpenDevice(0x5411, 0xbda, USB_HUB_PORT.PORT_2) == true &&
-                    RTK_USB_Hub_SDK.RH_I2CConfigImpl(0x94, I2C_SPEED.NORMAL_SPEED, 1) == 1)
+                if (RTK_USB_Hub_SDK.RH_OpenDevice(RTK_USB_Hub_SDK.RTK_USB_PID, RTK_USB_Hub_SDK.RTK_USB_VID, USB_HUB_PORT.PORT_2) == RTK_USB_Hub_SDK.RTK_USBHUB_SUCCESS &&
+                    RTK_USB_Hub_SDK.RH_I2CConfigImpl(RTK_USB_Hub_SDK.I2C_SLAVEADDRESS, I2C_SPEED.NORMAL_SPEED, 1) == RTK_USB_Hub_SDK.I2C_SUCCESS)
                 {
                     Byte Monitor_Status = 0;
 
@@ -421,7 +421,7 @@ namespace Monitor_USB_Upgrade_Tool
             RTK_I2C_Command.SetDefaultValue();
             RTK_I2C_Command.DetectFlashType();
             RTK_I2C_Command.Disable_Flash_HW_WriteProtection();
-            RTK_I2C_Command.Disable_Flash_SW_WriteProtection(0);
+            RTK_I2C_Command.Disable_Flash_SW_WriteProtection(RTK_I2C_Command.DISABLE_SW_PROTECTION);
 
             Dispatcher.Invoke(() =>
             {
@@ -448,7 +448,7 @@ namespace Monitor_USB_Upgrade_Tool
                 // loop below starts at Address 1.
                 if (RTK_I2C_Command.WriteOneBankData_to_Flash_1st256Byte((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), WriteData) == false)
                     throw new IOException(WRITE_FW_FAILED);
-                RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, (byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0xff);
+                RTK_I2C_Command.CRC_Check((byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, 0, (byte)(RTK_I2C_Command.MAX_BANK_COUNT - bank - 1), 0, RTK_I2C_Command.END_ADDRESS);
                 current_progress++;
                 // Address is an int, so an end address of 255 ends the loop instead of wrapping;
                 // it is cast to a byte where it is passed on.
@@ -481,11 +481,11 @@ namespace Monitor_USB_Upgrade_Tool
 
             }
 
-            System.Threading.Thread.Sleep(5);
-            // The 0xFF argument turns software write protection back on, the reverse of the 0 used
-            // before the writes. This has to come before ResetMCU.
-            RTK_I2C_Command.Disable_Flash_SW_WriteProtection(0xff);
-            System.Threading.Thread.Sleep(5);
+            System.Threading.Thread.Sleep(RTK_I2C_Command.I2C_DELAY_TIME);
+            // ENABLE_SW_PROTECTION turns software write protection back on, the reverse of the
+            // DISABLE_SW_PROTECTION used before the writes. This has to come before ResetMCU.
+            RTK_I2C_Command.Disable_Flash_SW_WriteProtection(RTK_I2C_Command.ENABLE_SW_PROTECTION);
+            System.Threading.Thread.Sleep(RTK_I2C_Command.I2C_DELAY_TIME);
             RTK_I2C_Command.ResetMCU();
 
             var difference = System.DateTime.Now - StartTime;

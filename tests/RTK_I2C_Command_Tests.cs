@@ -26,8 +26,8 @@ namespace Monitor_USB_Upgrade_Tool.Tests
 
             // Opened as MainWindow.Open_RTK_USB_HUB opens it
             Assert.True(RTK_USB_Hub_SDK.RH_InitDevice());
-            Assert.True(RTK_USB_Hub_SDK.RH_OpenDevice(0x5411, 0xbda, USB_HUB_PORT.PORT_2));
-            Assert.Equal(1u, RTK_USB_Hub_SDK.RH_I2CConfigImpl(0x94, I2C_SPEED.NORMAL_SPEED, 1));
+            Assert.True(RTK_USB_Hub_SDK.RH_OpenDevice(RTK_USB_Hub_SDK.RTK_USB_PID, RTK_USB_Hub_SDK.RTK_USB_VID, USB_HUB_PORT.PORT_2));
+            Assert.Equal(RTK_USB_Hub_SDK.I2C_SUCCESS, RTK_USB_Hub_SDK.RH_I2CConfigImpl(RTK_USB_Hub_SDK.I2C_SLAVEADDRESS, I2C_SPEED.NORMAL_SPEED, 1));
             byte Monitor_Status = 0;
             Assert.True(RTK_I2C_Command.I2C_Read(0x6F, ref Monitor_Status));
 
@@ -40,7 +40,7 @@ namespace Monitor_USB_Upgrade_Tool.Tests
             RTK_I2C_Command.Bank_Erase(bank);
             RTK_I2C_Command.Sector_Erase(bank);
             RTK_I2C_Command.WriteOneBankData_to_Flash_1st256Byte(bank, First_Page);
-            RTK_I2C_Command.CRC_Check(bank, 0, 0, bank, 0, 0xff);
+            RTK_I2C_Command.CRC_Check(bank, 0, 0, bank, 0, RTK_I2C_Command.END_ADDRESS);
             RTK_I2C_Command.WriteOneBankData_to_Flash_After2nd256Byte(bank, row, Later_Page);
             RTK_I2C_Command.Disable_Flash_SW_WriteProtection(RTK_I2C_Command.ENABLE_SW_PROTECTION);
             RTK_I2C_Command.ResetMCU();
