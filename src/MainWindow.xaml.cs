@@ -402,7 +402,6 @@ namespace Monitor_USB_Upgrade_Tool
 
         private void WriteFWtoMonitor()
         {
-            DateTime StartTime = System.DateTime.Now;
             int bank = 0;
             int total_progress = 100;
             int current_progress = 0;
@@ -469,8 +468,8 @@ namespace Monitor_USB_Upgrade_Tool
                     // with \r.
                     Dispatcher.Invoke(() =>
                     {
-                        ProgressBar_Updatde_Status.Value = (double)current_progress / (double)total_progress * 100;
-                        Console.Write("\rStatus: {0}%", (int)((double)current_progress / (double)total_progress * 100));
+                        ProgressBar_Updatde_Status.Value = (double)current_progress / total_progress * 100;
+                        Console.Write("\rStatus: {0}%", (int)((double)current_progress / total_progress * 100));
                     });
                 }
                 // The bank's CRC check covers the range from row 0 column 0 up to its end row and
@@ -487,9 +486,6 @@ namespace Monitor_USB_Upgrade_Tool
             RTK_I2C_Command.Disable_Flash_SW_WriteProtection(RTK_I2C_Command.ENABLE_SW_PROTECTION);
             System.Threading.Thread.Sleep(RTK_I2C_Command.I2C_DELAY_TIME);
             RTK_I2C_Command.ResetMCU();
-
-            var difference = System.DateTime.Now - StartTime;
-            String time = difference.TotalMinutes.ToString();
 
 
             Dispatcher.Invoke(() =>

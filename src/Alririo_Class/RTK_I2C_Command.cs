@@ -448,7 +448,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // Read-modify-write keeps the other bits of 0x6f. Masking with 0xFB clears bit 2 and
             // OR 0x04 sets it. For example, a read of 0x81 is written back as 0x85.
-            byte Command_6f = (byte)((data & (byte)CRC_CHECK1) | CRC_CHECK2);
+            byte Command_6f = (byte)((data & CRC_CHECK1) | CRC_CHECK2);
             I2C_Write(0x6f, Command_6f);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6f, ref data);
@@ -477,7 +477,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             // Sets only bit 1 of 0xEE and keeps the rest. For example, 0x04 becomes 0x06. The
             // controller may stop answering after this write.
-            byte Command_EE = (byte)((data & (byte)0xFD) | 0x02);
+            byte Command_EE = (byte)((data & 0xFD) | 0x02);
             I2C_Write(0xEE, Command_EE);
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
 
@@ -510,7 +510,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
                 I2C_Read(0x6f, ref data);
             }
 
-            if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
+            if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
                 return false;
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
@@ -551,7 +551,7 @@ namespace Monitor_USB_Upgrade_Tool.Alririo_Class
 
             }
 
-                if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, (ushort)FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
+                if (RTK_USB_Hub_SDK.RH_I2CWriteImpl(0x70, FW_Data_256Bytes, FW_DATA_SIZE) != RTK_USB_Hub_SDK.I2C_SUCCESS)
                     return false;
             System.Threading.Thread.Sleep(I2C_DELAY_TIME);
             I2C_Read(0x6F, ref data);
